@@ -269,12 +269,12 @@ namespace ProdListMaker
                             }
                         if (showGroupDescription == 0)
                         {
-                            cmd.Parameters.AddWithValue("@GROUPDescription", "");
+                            cmd.Parameters.AddWithValue("@GroupDescription", "");
                         }
                         else
                             if (pvalue[r].Trim().ToUpper() == "GROUPNAME")
                             {
-                                cmd.Parameters.AddWithValue("@GROUPDescription", pfield[r]);
+                                cmd.Parameters.AddWithValue("@GroupDescription", pfield[r]);
                             }
                         if (showUnit == 0)
                         {
