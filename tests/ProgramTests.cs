@@ -50,6 +50,19 @@ namespace ProdListMaker.Tests
             }
         }
 
+        [Fact]
+        public void RefusedRowLeavesTheLaterRowsStored()
+        {
+            WriteData(Header, "D1|First|1||PCS|G|a", "D1|Again|2||PCS|G|b", "D2|Second|3||PCS|G|c");
+
+            Run("-file=products.txt", "-sqlite=out.db");
+
+            using (SQLiteConnection conn = Open())
+            {
+                Assert.Equal(new[] { "D1|First", "D2|Second" }, Rows(conn, "ProductCode, Description FROM products ORDER BY ProductCode"));
+            }
+        }
+
         private void WriteData(params string[] lines)
         {
             File.WriteAllLines(Path.Combine(dir, "products.txt"), lines);

@@ -92,8 +92,6 @@ namespace ProdListMaker
                 CreateVersion(sqlite_conn, this.AppsType, this.VersionNo);
                 CreateSetting(sqlite_conn, this.AppsType, this.VersionNo);
 
-                cmd = sqlite_conn.CreateCommand();
-
                 StreamReader readtr = new StreamReader(arqfile);
                 progressBar1.Maximum = 0;
 
@@ -116,8 +114,6 @@ namespace ProdListMaker
                         @pictureblob,@LongDescription,@LastPurchasePrice,@StockBalance,@Vendor,@VendorName, 
                         @ProductGroup,@GroupDescription,@Unit)";
 
-                cmd.CommandText = stmt;
-
                 string longdesc;
                 byte[] pic;
                 int i = 0;
@@ -138,6 +134,8 @@ namespace ProdListMaker
                     }
 
                     // data line
+                    cmd = sqlite_conn.CreateCommand();
+                    cmd.CommandText = stmt;
                     pfield = rawdata.Split(delimiterParameter);
 
                     for (int r = 0; r < pfield.Length; r++)
