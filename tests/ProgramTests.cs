@@ -7,6 +7,7 @@ namespace ProdListMaker.Tests
     using System.Drawing;
     using System.Drawing.Imaging;
     using System.IO;
+    using System.Linq;
     using Xunit;
 
     // Each test starts the built ProdListMaker.exe under Mono, as a user would, and presses
@@ -61,6 +62,52 @@ namespace ProdListMaker.Tests
             {
                 Assert.Equal(new[] { "D1|First", "D2|Second" }, Rows(conn, "ProductCode, Description FROM products ORDER BY ProductCode"));
             }
+        }
+
+        // The flags in GetSetting's order; between them the two runs turn each column on once and off once.
+        [Theory]
+        [InlineData("ALL", "1100001110111")]
+        [InlineData("0011110001000", "0011110001000")]
+        public void SettingStoresOnlyTheColumnsItTurnsOn(string setting, string flags)
+        {
+            string[] names = { "LastPrice", "SellPrice1", "SellPrice2", "SellPrice3", "SellPrice4", "SellPrice5", "StockBalance",
+                "Picture", "Unit", "Vendor", "VendorName", "Group", "GroupDescription" };
+            string[] columns = { "LastPurchasePrice", "SellPrice1", "SellPrice2", "SellPrice3", "SellPrice4", "SellPrice5", "StockBalance",
+                "(length(PictureBlob) > 1)", "Unit", "Vendor", "VendorName", "ProductGroup", "GroupDescription" };
+            string[] values = { "10", "11", "12", "13", "14", "15", "16", "1", "U", "V", "VN", "G", "GN" };
+            new Bitmap(10, 10).Save(Path.Combine(dir, "pic.png"), ImageFormat.Png);
+            WriteData("ProductCode|Description|LongDescription|LastPurchasePrice|SellPrice1|SellPrice2|SellPrice3|SellPrice4|SellPrice5|StockBalance|PictureFile|Unit|Vendor|VendorName|Group|GroupName",
+                "S1|Set|long|10|11|12|13|14|15|16|pic.png|U|V|VN|G|GN");
+
+            Run("-file=products.txt", "-sqlite=out.db", "-setting=" + setting);
+
+            using (SQLiteConnection conn = Open())
+            {
+                Assert.Equal(string.Join("|", values.Select((value, n) => flags[n] == '1' ? value : n == 7 ? "0" : "")),
+                    Rows(conn, string.Join(", ", columns.Select(column => column + " || ''")) + " FROM products").Single());
+                Dictionary<string, string> stored = Rows(conn, "SetValue, SetFlag FROM Settings").ToDictionary(row => row.Split('|')[0], row => row.Split('|')[1]);
+                Assert.Equal(flags, string.Concat(names.Select(name => stored[name])));
+            }
+        }
+
+        [Fact]
+        public void DeleteRemovesTheDataFileAfterImport()
+        {
+            WriteData(Header, "P1|One|1||PCS|G|x");
+
+            Run("-file=products.txt", "-sqlite=out.db", "-del=Y");
+
+            Assert.False(File.Exists(Path.Combine(dir, "products.txt")));
+        }
+
+        [Theory]
+        [InlineData("")]
+        [InlineData("-file=missing.txt")]
+        public void StartWithoutDataFileShowsItsMessageAndCreatesNothing(string args)
+        {
+            Assert.Equal(1, Run(args));
+            Assert.False(formShown);
+            Assert.Empty(Directory.GetFileSystemEntries(dir));
         }
 
         private void WriteData(params string[] lines)

@@ -1,0 +1,23 @@
+namespace ProdListMaker.Tests
+{
+    using CommandLine.Utility;
+    using Xunit;
+
+    public class ArgumentsTests
+    {
+        [Fact]
+        public void ReadsEachParameterForm()
+        {
+            Arguments args = new Arguments(new[] { "-a", "one", "-flag", "--b=two", "/c:three", "-d", "'four'", "/q:\"Test-:-work\"", "-last" });
+
+            Assert.Equal("one", args["a"]);
+            Assert.Equal("two", args["b"]);
+            Assert.Equal("three", args["c"]);
+            Assert.Equal("four", args["d"]);
+            Assert.Equal("Test-:-work", args["q"]);
+            Assert.Equal("true", args["flag"]);
+            Assert.Equal("true", args["last"]);
+            Assert.Null(args["never"]);
+        }
+    }
+}
