@@ -54,7 +54,7 @@ namespace ProdListMaker.Tests
         [Fact]
         public void RefusedRowLeavesTheLaterRowsStored()
         {
-            WriteData(Header, "D1|First|1||PCS|G|a", "D1|Again|2||PCS|G|b", "D2|Second|3||PCS|G|c");
+            WriteData(Header, "D1|First|1||PCS|G|a", "D1|Again|2||PCS|G|b", "", "D2|Second|3||PCS|G|c");
 
             Run("-file=products.txt", "-sqlite=out.db");
 

@@ -292,7 +292,7 @@ namespace ProdListMaker
                     catch (Exception ex)
                     {
                         MessageBox.Show("Insert Product record error. " + pfield[0] + Environment.NewLine +
-                                                pfield[1] + Environment.NewLine + ex.Message);
+                                                (pfield.Length > 1 ? pfield[1] : "") + Environment.NewLine + ex.Message);
                     }
                 }
                 readtr.Close();
