@@ -38,14 +38,14 @@ namespace ProdListMaker
 
         private void LoadData()
         {
-            string arqfile = @".\product.txt";
+            string dataFile = @".\product.txt";
             string sqlLiteFile = @".\Product.db";
             string rawdata;
             Arguments CommandLine = new Arguments(Environment.GetCommandLineArgs());
 
             if (Environment.GetCommandLineArgs().Length > 1)
             {
-                arqfile = CommandLine["file"];
+                dataFile = CommandLine["file"];
                 sqlLiteFile = CommandLine["sqlite"];
                 if (sqlLiteFile == null)
                 {
@@ -58,15 +58,15 @@ namespace ProdListMaker
             SQLiteCommand cmd;
 
             // file read
-            string[] pvalue = new string[20];
+            string[] pheader = new string[20];
             string[] pfield = new string[20];
             char[] delimiterParameter = { '|' };
 
             RecordAdded = 0;
 
-            if (!File.Exists(arqfile))
+            if (!File.Exists(dataFile))
             {
-                MessageBox.Show("Import data file not exists. " + arqfile);
+                MessageBox.Show("Import data file not exists. " + dataFile);
                 return;
             }
 
@@ -92,7 +92,7 @@ namespace ProdListMaker
                 CreateVersion(sqlite_conn, this.AppsType, this.VersionNo);
                 CreateSetting(sqlite_conn, this.AppsType, this.VersionNo);
 
-                StreamReader readtr = new StreamReader(arqfile);
+                StreamReader readtr = new StreamReader(dataFile);
                 progressBar1.Maximum = 0;
 
                 // count line 
@@ -102,7 +102,7 @@ namespace ProdListMaker
                 }
                 readtr.Close();
 
-                readtr = new StreamReader(arqfile);
+                readtr = new StreamReader(dataFile);
                 RecordAdded = 0;
 
                 string stmt = @"INSERT INTO products (productcode, description,
@@ -122,7 +122,7 @@ namespace ProdListMaker
                     if (i == 0)
                     {
                         // header line
-                        pvalue = rawdata.Split(delimiterParameter);
+                        pheader = rawdata.Split(delimiterParameter);
                         i++;
                         continue;
                     }
@@ -142,11 +142,11 @@ namespace ProdListMaker
                     {
                         // Data
 
-                        if (pvalue[r].ToUpper().Trim() == "PRODUCTCODE")
+                        if (pheader[r].ToUpper().Trim() == "PRODUCTCODE")
                         {
                             cmd.Parameters.AddWithValue("@productcode", pfield[r]);
                         }
-                        if (pvalue[r].Trim().ToUpper() == "DESCRIPTION")
+                        if (pheader[r].Trim().ToUpper() == "DESCRIPTION")
                         {
                             cmd.Parameters.AddWithValue("@description", pfield[r]);
                         }
@@ -155,7 +155,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@sellPrice1", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "SELLPRICE1")
+                            if (pheader[r].Trim().ToUpper() == "SELLPRICE1")
                             {
                                 cmd.Parameters.AddWithValue("@sellPrice1", pfield[r]);
                             }
@@ -164,7 +164,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@sellPrice2", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "SELLPRICE2")
+                            if (pheader[r].Trim().ToUpper() == "SELLPRICE2")
                             {
                                 cmd.Parameters.AddWithValue("@sellPrice2", pfield[r]);
                             }
@@ -174,7 +174,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@sellPrice3", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "SELLPRICE3")
+                            if (pheader[r].Trim().ToUpper() == "SELLPRICE3")
                             {
                                 cmd.Parameters.AddWithValue("@sellPrice3", pfield[r]);
                             }
@@ -183,7 +183,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@sellPrice4", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "SELLPRICE4")
+                            if (pheader[r].Trim().ToUpper() == "SELLPRICE4")
                             {
                                 cmd.Parameters.AddWithValue("@sellPrice4", pfield[r]);
                             }
@@ -192,7 +192,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@sellPrice5", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "SELLPRICE5")
+                            if (pheader[r].Trim().ToUpper() == "SELLPRICE5")
                             {
                                 cmd.Parameters.AddWithValue("@sellPrice5", pfield[r]);
                             }
@@ -202,7 +202,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@pictureblob", new byte[1]);
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "PICTUREFILE")
+                            if (pheader[r].Trim().ToUpper() == "PICTUREFILE")
                             {
                                 pic = ReadBlobFile(pfield[r]);
                                 if (pic == null)
@@ -214,7 +214,7 @@ namespace ProdListMaker
                                     cmd.Parameters.AddWithValue("@pictureblob", pic);
                                 }
                             }
-                        if (pvalue[r].Trim().ToUpper() == "LONGDESCRIPTION")
+                        if (pheader[r].Trim().ToUpper() == "LONGDESCRIPTION")
                         {
                             longdesc = pfield[r].Replace("+--+", Environment.NewLine);
                             cmd.Parameters.AddWithValue("@LongDescription", longdesc);
@@ -224,7 +224,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@LastPurchasePrice", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "LASTPURCHASEPRICE")
+                            if (pheader[r].Trim().ToUpper() == "LASTPURCHASEPRICE")
                             {
                                 cmd.Parameters.AddWithValue("@LastPurchasePrice", pfield[r]);
                             }
@@ -233,7 +233,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@StockBalance", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "STOCKBALANCE")
+                            if (pheader[r].Trim().ToUpper() == "STOCKBALANCE")
                             {
                                 cmd.Parameters.AddWithValue("@StockBalance", pfield[r]);
                             }
@@ -243,7 +243,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@Vendor", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "VENDOR")
+                            if (pheader[r].Trim().ToUpper() == "VENDOR")
                             {
                                 cmd.Parameters.AddWithValue("@Vendor", pfield[r]);
                             }
@@ -252,7 +252,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@VendorName", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "VENDORNAME")
+                            if (pheader[r].Trim().ToUpper() == "VENDORNAME")
                             {
                                 cmd.Parameters.AddWithValue("@VendorName", pfield[r]);
                             }
@@ -261,7 +261,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@ProductGroup", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "GROUP")
+                            if (pheader[r].Trim().ToUpper() == "GROUP")
                             {
                                 cmd.Parameters.AddWithValue("@ProductGroup", pfield[r]);
                             }
@@ -270,7 +270,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@GroupDescription", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "GROUPNAME")
+                            if (pheader[r].Trim().ToUpper() == "GROUPNAME")
                             {
                                 cmd.Parameters.AddWithValue("@GroupDescription", pfield[r]);
                             }
@@ -279,7 +279,7 @@ namespace ProdListMaker
                             cmd.Parameters.AddWithValue("@Unit", "");
                         }
                         else
-                            if (pvalue[r].Trim().ToUpper() == "UNIT")
+                            if (pheader[r].Trim().ToUpper() == "UNIT")
                             {
                                 cmd.Parameters.AddWithValue("@Unit", pfield[r]);
                             }
@@ -302,9 +302,9 @@ namespace ProdListMaker
                 deletefile = CommandLine["del"];
                 if (deletefile == "Y")
                 {
-                    if (File.Exists(arqfile))
+                    if (File.Exists(dataFile))
                     {
-                        File.Delete(arqfile);
+                        File.Delete(dataFile);
                     }
                 }
                 MessageBox.Show("Product record created=" + RecordAdded.ToString());
@@ -330,27 +330,27 @@ namespace ProdListMaker
         }
         public static byte[] ReadBlobFile(string filePath)
         {
-            byte[] Image = null;
+            byte[] blob = null;
             if (File.Exists(filePath))
             {
                 FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 
                 try
                 {
-                    Image = new byte[fs.Length];
-                    fs.Read(Image, 0, (int)fs.Length);
+                    blob = new byte[fs.Length];
+                    fs.Read(blob, 0, (int)fs.Length);
 
                     ImageFunction.ImageFn fn = new ImageFunction.ImageFn();
 
-                    MemoryStream stream1 = new MemoryStream(Image);
+                    MemoryStream stream1 = new MemoryStream(blob);
                     Bitmap orgBitmap = new Bitmap(stream1);
                     if (orgBitmap.Width > 240 || orgBitmap.Height > 280)
                     {
                         orgBitmap = (Bitmap)fn.Resize(orgBitmap, new Size(240, 245));
                         MemoryStream stream2 = new MemoryStream();
                         orgBitmap.Save(stream2, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        Image = null;
-                        Image = stream2.ToArray();
+                        blob = null;
+                        blob = stream2.ToArray();
                         stream1.Close();
                         stream2.Close();
                     }
@@ -361,7 +361,7 @@ namespace ProdListMaker
                     fs.Close();
                 }
             }
-            return Image;
+            return blob;
         }
 
         // Creates the tables and indexes of the database.
