@@ -53,8 +53,6 @@ namespace ProdListMaker
                 }
             }
 
-            string deletefile;
-
             SQLiteCommand cmd;
 
             // file read
@@ -80,7 +78,7 @@ namespace ProdListMaker
             SQLiteConnection.CreateFile(sqlLiteFile);
 
             SQLiteConnection sqlite_conn = new SQLiteConnection();
-            sqlite_conn.ConnectionString = "Data Source=" + sqlLiteFile + ";Version=3"; ;
+            sqlite_conn.ConnectionString = "Data Source=" + sqlLiteFile + ";Version=3";
 
             try
             {
@@ -299,8 +297,7 @@ namespace ProdListMaker
                 // close connection
                 sqlite_conn.Close();
                 // delete data file
-                deletefile = CommandLine["del"];
-                if (deletefile == "Y")
+                if (CommandLine["del"] == "Y")
                 {
                     if (File.Exists(dataFile))
                     {
@@ -340,7 +337,7 @@ namespace ProdListMaker
                     blob = new byte[fs.Length];
                     fs.Read(blob, 0, (int)fs.Length);
 
-                    ImageFunction.ImageFn fn = new ImageFunction.ImageFn();
+                    ImageFn fn = new ImageFn();
 
                     MemoryStream stream1 = new MemoryStream(blob);
                     Bitmap orgBitmap = new Bitmap(stream1);
@@ -348,8 +345,7 @@ namespace ProdListMaker
                     {
                         orgBitmap = (Bitmap)fn.Resize(orgBitmap, new Size(240, 245));
                         MemoryStream stream2 = new MemoryStream();
-                        orgBitmap.Save(stream2, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        blob = null;
+                        orgBitmap.Save(stream2, ImageFormat.Jpeg);
                         blob = stream2.ToArray();
                         stream1.Close();
                         stream2.Close();
@@ -519,8 +515,7 @@ namespace ProdListMaker
         }
         private void GetSetting()
         {
-            string[] parArgs = Environment.GetCommandLineArgs();
-            Arguments CommandLine = new Arguments(parArgs);
+            Arguments CommandLine = new Arguments(Environment.GetCommandLineArgs());
             string showProDetails = CommandLine["setting"];
             if (showProDetails == null)
             {

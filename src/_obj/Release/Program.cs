@@ -25,7 +25,7 @@ namespace ProdListMaker
             }
             if (!File.Exists(CommandLine["file"]))
             {
-                MessageBox.Show("No data file found. Product list generation not completed." + ' ' + CommandLine["file"]);
+                MessageBox.Show("No data file found. Product list generation not completed. " + CommandLine["file"]);
                 return;
             }
 
