@@ -1,7 +1,6 @@
 namespace ImageFunction
 {
     using System;
-    using System.Text;
     using System.Drawing;
     using System.Drawing.Imaging;
     using System.Drawing.Drawing2D;
@@ -37,13 +36,13 @@ namespace ImageFunction
             int destHeight = (int)(sourceHeight * nPercent);
 
             Bitmap b = new Bitmap(destWidth, destHeight);
-            Graphics g = Graphics.FromImage((Image)b);
+            Graphics g = Graphics.FromImage(b);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
 
-            return (Image)b;
+            return b;
         }
 
         public Bitmap ResizeImage(Bitmap mg, int width, int height)
@@ -55,7 +54,7 @@ namespace ImageFunction
             bool Ybool = false;
 
 
-            Bitmap backgroundImage = new Bitmap(newsize.Width, newsize.Height);
+            Bitmap backgroundImage = null;
 
             if ((mg.Width / Convert.ToDouble(newsize.Width)) > (mg.Height / Convert.ToDouble(newsize.Height)))
             {
@@ -77,19 +76,16 @@ namespace ImageFunction
             if (Xbool == true)
             {
                 backgroundImage = new Bitmap(newsize.Width, imgSize.Height);
-                Xbool = false;
-
             }
             if (Ybool == true)
             {
                 backgroundImage = new Bitmap(imgSize.Width, newsize.Height);
-                Ybool = false;
             }
 
             Graphics graphicsHandle = Graphics.FromImage(backgroundImage);
-            graphicsHandle.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-            graphicsHandle.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            graphicsHandle.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
+            graphicsHandle.SmoothingMode = SmoothingMode.HighQuality;
+            graphicsHandle.InterpolationMode = InterpolationMode.HighQualityBicubic;
+            graphicsHandle.PixelOffsetMode = PixelOffsetMode.HighQuality;
             Rectangle rectangle = new Rectangle(0, 0, imgSize.Width, imgSize.Height);
             graphicsHandle.DrawImage(mg, rectangle, 0, 0, mg.Width, mg.Height, GraphicsUnit.Pixel);
 
@@ -100,10 +96,10 @@ namespace ImageFunction
         private void SaveJpeg(string path, Bitmap img, long quality)
         {
             // Encoder parameter for image quality
-            EncoderParameter qualityParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
+            EncoderParameter qualityParam = new EncoderParameter(Encoder.Quality, quality);
 
             // Jpeg image codec
-            System.Drawing.Imaging.ImageCodecInfo jpegCodec = this.getEncoderInfo("image/jpeg");
+            ImageCodecInfo jpegCodec = this.getEncoderInfo("image/jpeg");
             if (jpegCodec == null)
                 return;
 
